@@ -8,7 +8,6 @@ using System.Windows.Markup;
 using System.Windows.Media.Animation;
 using System.Windows.Controls;
 using AlarmCenter.GWWpfCustomControlLibrary;
-using AlarmCenter.GWWpfCustomControlLibrary.MaterialDesign;
 using AlarmCenter.DataCenter;
 using System.Data;
 using System.ComponentModel;

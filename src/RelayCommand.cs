@@ -1,0 +1,37 @@
+using System;
+using System.Windows.Input;
+
+namespace AlarmCenter.GWUserControlLibrary
+{
+    /// <summary>
+    /// A command that runs a delegate. CanExecuteChanged rides CommandManager.RequerySuggested, so
+    /// WPF asks canExecute again after each input, for example once rows arrive.
+    /// </summary>
+    public class RelayCommand : ICommand
+    {
+        private readonly Action<object> execute;
+        private readonly Predicate<object> canExecute;
+
+        public RelayCommand(Action<object> execute, Predicate<object> canExecute = null)
+        {
+            this.execute = execute;
+            this.canExecute = canExecute;
+        }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return canExecute == null || canExecute(parameter);
+        }
+
+        public void Execute(object parameter)
+        {
+            execute(parameter);
+        }
+    }
+}
