@@ -66,10 +66,9 @@ namespace AlarmCenter.GWUserControlLibrary
         private string EquipName;
         private string YcpName;
 
-        string ac;
         [Description("曲线标题")]
         [Category("AlarmCenter Properties")]
-        public string ChartTitle { get => ac; set => ac = value; }
+        public string ChartTitle { get => HsChart.ChartTitle; set => HsChart.ChartTitle = value; }
 
         private string YcpUnit;
 

@@ -150,8 +150,7 @@ namespace AlarmCenter.GWUserControlLibrary
                                         @"\data\AlarmCenter\GWEquipTree.xml";
             if (!isPageTree)
             {
-                gridSplitter.Visibility = 
-                    Visibility = System.Windows.Visibility.Collapsed;
+                gridSplitter.Visibility = System.Windows.Visibility.Collapsed;
                 gridPage.Visibility = System.Windows.Visibility.Collapsed;
                 // With the page column set to Auto and its grid collapsed, the tree column takes
                 // up the visible width.
