@@ -20,7 +20,7 @@ namespace AlarmCenter.GWUserControlLibrary
                 var columns = columnIndexes ?? Enumerable.Range(0, table.Columns.Count).ToList();
                 using (var workbook = new XLWorkbook())
                 {
-                    var sheet = workbook.Worksheets.Add(string.IsNullOrEmpty(table.TableName) ? "Sheet1" : table.TableName);
+                    var sheet = workbook.Worksheets.Add("Sheet1");
                     for (int c = 0; c < columns.Count; c++)
                     {
                         sheet.Cell(1, c + 1).Value = table.Columns[columns[c]].ColumnName;
