@@ -46,8 +46,11 @@ namespace AlarmCenter.GWUserControlLibrary.Tests
         [Fact]
         public void SnapshotCategoriesAreTheShownRowsInIdOrder()
         {
-            TestDataCenter.Execute("INSERT INTO GWSnapshotConfig (ID, SnapshotName, SnapshotLevelMin, SnapshotLevelMax, IconRes, IsShow) VALUES " +
-                "(4, 'Notice', 1, 2, 'notice.png', 1), (1, 'Alarm', 3, 8, 'alarm.png', 1), (2, 'Hidden', 9, 9, 'x.png', 0), (3, 'Assets', 10002, 10002, 'asset.png', 1)");
+            string insert = "INSERT INTO GWSnapshotConfig (ID, SnapshotName, SnapshotLevelMin, SnapshotLevelMax, IconRes, IsShow) VALUES ($p0, $p1, $p2, $p3, $p4, $p5)";
+            TestDataCenter.Execute(insert, 4, "Notice", 1, 2, "notice.png", 1);
+            TestDataCenter.Execute(insert, 1, "Alarm", 3, 8, "alarm.png", 1);
+            TestDataCenter.Execute(insert, 2, "Hidden", 9, 9, "x.png", 0);
+            TestDataCenter.Execute(insert, 3, "Assets", 10002, 10002, "asset.png", 1);
             try
             {
                 Assert.Equal(new[] { 1, 4 }, GWUserLibCommon.DicEvtConfigs.Keys);

@@ -117,7 +117,7 @@ namespace AlarmCenter.GWUserControlLibrary.Tests
             }
             try
             {
-                string select = "SELECT [set_no], [set_nm] FROM [SetParm] WHERE [equip_no] = 99";
+                string select = "SELECT [set_no], [set_nm] FROM [SetParm]";
                 var db = DataCenter.DataCenter.db_proxy;
                 int total = Convert.ToInt32(db.GetObjectFromSQL(PagingHelper.CreateCountingSql(select)));
                 Assert.Equal(7, total);
@@ -128,7 +128,7 @@ namespace AlarmCenter.GWUserControlLibrary.Tests
             }
             finally
             {
-                TestDataCenter.Execute("DELETE FROM SetParm WHERE equip_no = 99");
+                TestDataCenter.Execute("DELETE FROM SetParm");
             }
         }
 
