@@ -46,9 +46,9 @@ namespace AlarmCenter.GWUserControlLibrary
             rabDay.IsChecked = true;
             dpkBegin.SelectedDate = DateTime.Today;
             dpkEnd.SelectedDate = DateTime.Today;
-            // The timestamp string becomes the radio group name, so the four buttons share one
-            // group, distinct from other instances created in a different second.
-            string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            // A new GUID becomes the radio group name, so the four buttons share one group,
+            // distinct from every other instance.
+            string now = Guid.NewGuid().ToString();
             rabDay.GroupName = now;
             rabWeek.GroupName = now;
             rabMonth.GroupName = now;

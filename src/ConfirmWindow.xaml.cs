@@ -181,11 +181,11 @@ namespace AlarmCenter.GWUserControlLibrary
         {
             if (lstSMSNameNos.SelectedItems != null && lstSMSNameNos.SelectedItems.Count > 0)
             {
-                // Removal always takes index 0, since each removal shrinks SelectedItems while i
-                // counts up.
-                for (int i = 0; i < lstSMSNameNos.SelectedItems.Count; i++)
+                // i counts down from the last selected item, since each removal shrinks
+                // SelectedItems.
+                for (int i = lstSMSNameNos.SelectedItems.Count - 1; i >= 0; i--)
                 {
-                    obSMSNameNos.Remove(lstSMSNameNos.SelectedItems[0] as SMSNameNo);
+                    obSMSNameNos.Remove(lstSMSNameNos.SelectedItems[i] as SMSNameNo);
                 }
             }
         }
@@ -246,9 +246,9 @@ namespace AlarmCenter.GWUserControlLibrary
             {
                 isSendSMS = true;
             }
-            // The list's Items collection is captured here and read later inside the posted
-            // callback.
-            var clSNN = lstSMSNameNos.Items;
+            // The listed numbers are copied here, on the window's thread, and the copy is read
+            // later inside the posted callback.
+            var clSNN = new List<SMSNameNo>(obSMSNameNos);
 
             #region 异步确认该报警事件和发送短信
             // A plain SynchronizationContext runs Post on a thread-pool thread, so confirmation

@@ -120,8 +120,8 @@ namespace AlarmCenter.GWUserControlLibrary
 
         /// <summary>
         /// Builds the analog, digital and setpoint lists from the parsed config. Equipment missing
-        /// from the data centre's dictionary is not looked up further. An empty parse clears all
-        /// grids but leaves tab visibility as it was.
+        /// from the data centre's dictionary is skipped. An empty parse clears all grids but
+        /// leaves tab visibility as it was.
         /// </summary>
         private void ResetCeDianItems(string ceDianConfig)
         {
@@ -135,6 +135,8 @@ namespace AlarmCenter.GWUserControlLibrary
                 dgSet.ItemsSource = null;
                 return;
             }
+            // Shown again here, since an earlier config without points may have hidden it.
+            this.tabControlEquip.Visibility = System.Windows.Visibility.Visible;
             //Ycp
             List<myProxy_YCItem> ycitems = new List<myProxy_YCItem>();
             foreach (var kvpEquip in dicEquip)
@@ -142,7 +144,7 @@ namespace AlarmCenter.GWUserControlLibrary
                 int equipNo = kvpEquip.Key;
                 if (!Proxy_DataCenter.EqpItemDict.Keys.Contains(equipNo))
                 {
-                    break;
+                    continue;
                 }
                 myEquipItem equipItem = Proxy_DataCenter.EqpItemDict[equipNo];
                 List<string> list = kvpEquip.Value;
@@ -195,7 +197,7 @@ namespace AlarmCenter.GWUserControlLibrary
                 int equipNo = kvpEquip.Key;
                 if (!Proxy_DataCenter.EqpItemDict.Keys.Contains(equipNo))
                 {
-                    break;
+                    continue;
                 }
                 myEquipItem equipItem = Proxy_DataCenter.EqpItemDict[equipNo];
                 List<string> list = kvpEquip.Value;
@@ -253,19 +255,20 @@ namespace AlarmCenter.GWUserControlLibrary
                 int equipNo = kvpEquip.Key;
                 if (!Proxy_DataCenter.EqpItemDict.Keys.Contains(equipNo))
                 {
-                    break;
+                    continue;
                 }
                 List<string> list = kvpEquip.Value;
                 string key = string.Format("{0}S", equipNo);
                 foreach (DataRow row in dtSetParm.Rows)
                 {
                     int set_equip, set_set;
-                    // Rows whose equip_no or set_no is not an integer are skipped. An equipment
-                    // with no bracket list keeps every setpoint, and one with S keeps all or only
-                    // the listed numbers. The login user must also be allowed to control that
-                    // setpoint.
+                    // Rows whose equip_no or set_no is not an integer, or that belong to another
+                    // equipment, are skipped. An equipment with no bracket list keeps every
+                    // setpoint, and one with S keeps all or only the listed numbers. The login
+                    // user must also be allowed to control that setpoint.
                     if (Int32.TryParse(row["equip_no"].ToString(), out set_equip)
                      && Int32.TryParse(row["set_no"].ToString(), out set_set)
+                     && set_equip == equipNo
                      && (dicEquip[equipNo].Count == 0
                          || (list.Contains("S") && (dicDian[key].Count == 0 || dicDian[key].Contains(set_set))))
                      && DataCenter.DataCenter.LoginUser.CanControl2SetItem(set_equip,set_set)

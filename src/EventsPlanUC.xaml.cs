@@ -269,6 +269,7 @@ namespace AlarmCenter.GWUserControlLibrary
                 dicEqpNo_CeDianTypes.Clear();
                 dicEqpNoCeDianType_CeDianNos.Clear();
                 fdsPlan.Document = null;
+                lbEvtsPlan.ItemsSource = null;
             }
             else
             {
@@ -299,6 +300,10 @@ namespace AlarmCenter.GWUserControlLibrary
                     if (gdoc != null)
                     {
                         fdsPlan.Document = gdoc;
+                    }
+                    else
+                    {
+                        fdsPlan.Document = null;
                     }
                 }
                 if (string.IsNullOrWhiteSpace(sEventsFiltor))

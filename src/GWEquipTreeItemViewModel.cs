@@ -102,8 +102,7 @@ namespace AlarmCenter.GWUserControlLibrary
         {
         }
         /// <summary>
-        /// Only this constructor creates Children; after the parameterless one, Children stays null
-        /// until set.
+        /// Both constructors leave an empty Children list, so Initialize can walk any node.
         /// </summary>
         public GWEquipTreeItemViewModel(string name, string imagefilename, bool isExpanded)
         {
@@ -113,7 +112,7 @@ namespace AlarmCenter.GWUserControlLibrary
             this.Children = new List<GWEquipTreeItemViewModel>();
         }
 
-        private List<GWEquipTreeItemViewModel> _items;
+        private List<GWEquipTreeItemViewModel> _items = new List<GWEquipTreeItemViewModel>();
         public List<GWEquipTreeItemViewModel> Children
         {
             get { return _items; }

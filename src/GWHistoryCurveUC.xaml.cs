@@ -108,11 +108,12 @@ namespace AlarmCenter.GWUserControlLibrary
                     HsChart.AxisYTitle = ResourceService.GetString("AlarmCenter.addin.CurveScan.Unit") + YcpUnit;
 
                     btnQuery.Content = ResourceService.GetString("AlarmCenter.UI.Button.Query");
+                    this.IsEnabled = true;
                 }
                 else
                 {
-                    // An unknown point or a point without history disables the whole control and
-                    // writes a log entry instead of throwing.
+                    // An unknown point or a point without history disables the whole control, until
+                    // a valid pair is set, and writes a log entry instead of throwing.
                     this.IsEnabled = false;
                     string ex1 = string.Format("设备{0}遥测点{1}无历史曲线记录。", EquipNo, YcpNo);
                     DataCenter.DataCenter.WriteLogFile(ex1);

@@ -110,7 +110,7 @@ namespace AlarmCenter.GWUserControlLibrary
         public virtual void Dispose()
         {
             // The control owns only the page it is currently showing. Pages that were replaced
-            // earlier are not disposed here.
+            // earlier were disposed then.
             if (currentIPage != null)
                 currentIPage.Dispose();
         }
@@ -378,10 +378,10 @@ namespace AlarmCenter.GWUserControlLibrary
             GWEquipTreeItemViewModel model = DataContext as GWEquipTreeItemViewModel;
             XmlAttributeCollection mXAC = model.tag;
             // A non-empty ClickShowPage takes priority over any device configured on the node.
-            string dataRef = mXAC["ClickShowPage"].Value;
+            string dataRef = mXAC["ClickShowPage"]?.Value;
             if (string.IsNullOrWhiteSpace(dataRef))
             {
-                string eqpNo = mXAC["EquipNo"].Value;
+                string eqpNo = mXAC["EquipNo"]?.Value;
                 if (!string.IsNullOrWhiteSpace(eqpNo))//判断是否配置了关联的设备
                 {
                     #region 提取点击的设备的信息
@@ -400,7 +400,7 @@ namespace AlarmCenter.GWUserControlLibrary
                     else
                     {
                         string equipNm = model.Name;
-                        string cedianConfig = mXAC["CeDianConfig"].Value;
+                        string cedianConfig = mXAC["CeDianConfig"]?.Value;
                         // The view reference has the form "E:<CeDianConfig>/<name>". For example,
                         // CeDianConfig "Ups" on a node named "UPS1" loads "E:Ups/UPS1".
                         if (!string.IsNullOrWhiteSpace(cedianConfig))//判断是否配置了点击后要显示的页面
@@ -429,7 +429,9 @@ namespace AlarmCenter.GWUserControlLibrary
         private void ClickShowPageTree(string clickShowPage)
         {
             // The new page replaces the old one in gridPage and becomes currentIPage, which
-            // DoAttach and Dispose then use.
+            // DoAttach and Dispose then use. The old page is disposed.
+            if (currentIPage != null)
+                currentIPage.Dispose();
             currentIPage = GWPageViewContent.ConstructGWPageContent(clickShowPage);
                 gridPage.Children.Clear();
                 gridPage.Children.Add(currentIPage as UIElement);
@@ -451,19 +453,21 @@ namespace AlarmCenter.GWUserControlLibrary
         {
             if (xnl == null || roots == null)
                 return;
-            // XML child nodes and models are paired by position: the i-th child node is paired
-            // with the i-th model.
-            for (int i = 0, j = xnl.Count; i < j; i++)
+            // Each model is paired with the element whose attributes it holds. Both run in document
+            // order, so comments and elements that made no model are passed over.
+            for (int i = 0, j = xnl.Count, k = 0; i < j && k < roots.Count; i++)
             {
                 XmlElement xe = xnl[i] as XmlElement;
-                GWEquipTreeItemViewModel model = roots[i];
+                if (xe == null || roots[k].tag != xe.Attributes)
+                    continue;
+                GWEquipTreeItemViewModel model = roots[k++];
                 string isEp = model.IsExpanded.ToString();
                 xe.SetAttribute("IsExpanded", isEp);
 
                 XmlAttributeCollection xnc = model.tag;
                 // Only a non-blank Name is written back, so a name bound to the device is not
                 // frozen into the file.
-                if (!string.IsNullOrWhiteSpace(xnc["Name"].Value))
+                if (!string.IsNullOrWhiteSpace(xnc["Name"]?.Value))
                 {
                     xe.SetAttribute("Name", xnc["Name"].Value);
                 }
@@ -471,9 +475,9 @@ namespace AlarmCenter.GWUserControlLibrary
                 // The recursion goes down only where both the XML element and the model have
                 // children.
                 if (xe.ChildNodes != null && xe.ChildNodes.Count > 0
-                          && roots[i].Children != null && roots[i].Children.Count > 0)
+                          && model.Children != null && model.Children.Count > 0)
                 {
-                    SetIsExpandedOfXmlElement(xe.ChildNodes, roots[i].Children);
+                    SetIsExpandedOfXmlElement(xe.ChildNodes, model.Children);
                 }
             }
         }

@@ -87,8 +87,9 @@ namespace AlarmCenter.GWUserControlLibrary
                 return;
             }
 
-            // Without a matching device and measuring point, YcpItem stays null and every tick
-            // returns early, so the chart stays empty.
+            // Without a matching device and measuring point, YcpItem is cleared and every tick
+            // returns early, so nothing more is drawn.
+            YcpItem = null;
             if (!Proxy_DataCenter.EqpItemDict.Keys.Contains(EquipNo) || !Proxy_DataCenter.EqpItemDict[EquipNo].YCItemDict.Keys.Contains(YcpNo)) return;
 
             YcpItem = Proxy_DataCenter.EqpItemDict[EquipNo].YCItemDict[YcpNo];

@@ -34,11 +34,16 @@ namespace AlarmCenter.GWUserControlLibrary
             get { return series1; }
             set
             {
-                // The old series is disposed when replaced, so it must not be used after assigning
-                // a new one.
+                // The new series takes the old one's place in the chart, as in InitSeries1. The old
+                // series is disposed, so it must not be used after assigning a new one.
                 if (series1 != null)
                 {
+                    this.chart1.Series[0] = value;
                     series1.Dispose();
+                }
+                else
+                {
+                    this.chart1.Series.Add(value);
                 }
                 series1 = value;
             }
@@ -477,13 +482,14 @@ namespace AlarmCenter.GWUserControlLibrary
         private void CopyImage_Click(object sender, RoutedEventArgs e)
         {
             // The image goes through a memory stream so a Bitmap can be handed to the clipboard
-            // without a temporary file.
+            // without a temporary file. The clipboard copies it at once, while the stream is open.
             using (var tempStream = new MemoryStream())
             {
                 chart1.SaveImage(tempStream, System.Drawing.Imaging.ImageFormat.Bmp);
-                var bitmap = new Bitmap(tempStream);
-                
-                System.Windows.Clipboard.SetDataObject(bitmap);
+                using (var bitmap = new Bitmap(tempStream))
+                {
+                    System.Windows.Clipboard.SetDataObject(bitmap, true);
+                }
                 System.Windows.MessageBox.Show(ResourceService.GetString("AlarmCenter.bin.GWUserControlLibrary.MSChart.CurveImageCopyed"));
             }
         }

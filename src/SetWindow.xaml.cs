@@ -91,7 +91,8 @@ namespace AlarmCenter.GWUserControlLibrary
                 else
                 {
                     model.Name = strnewnm;
-                    et["Name"].Value = model.Name;
+                    if (et["Name"] != null)
+                        et["Name"].Value = model.Name;
                 }
             }
 
@@ -123,8 +124,8 @@ namespace AlarmCenter.GWUserControlLibrary
         private void SetBufangOfViewModel(GWEquipTreeItemViewModel vm,bool isBufang)
         {
             var tag = vm.tag;
-            string tagEquipNo = (tag["EquipNo"].Value);
-            string tceConfig = (tag["CeDianConfig"].Value);
+            string tagEquipNo = (tag["EquipNo"]?.Value);
+            string tceConfig = (tag["CeDianConfig"]?.Value);
             int iEquipNo;
             // A failed parse leaves 0, and the lookup in the leaf method then decides whether
             // anything is sent.

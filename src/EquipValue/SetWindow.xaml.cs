@@ -83,7 +83,7 @@ namespace AlarmCenter.GWUserControlLibrary.EquipValue
                 if (yxItem != null && newYCYXName != yxItem.m_YXNm)
                 {
                     yxItem.m_YXNm = newYCYXName;
-                    DataCenter.DataCenter.proxy.SetYcpNm(yxItem.m_iEquipNo, yxItem.m_iYXNo, newYCYXName);
+                    DataCenter.DataCenter.proxy.SetYxpNm(yxItem.m_iEquipNo, yxItem.m_iYXNo, newYCYXName);
                 }
             }
 

@@ -156,6 +156,11 @@ namespace AlarmCenter.DataCenter
             Command("SetYcpNm", equipNo, ycNo, name);
         }
 
+        public void SetYxpNm(int equipNo, int yxNo, string name)
+        {
+            Command("SetYxpNm", equipNo, yxNo, name);
+        }
+
         /// <summary>
         /// The bytes of the point's curve file for that day, data\curve\yyyyMMdd\equipNo_ycNo.dat under
         /// the application root, or null where there is none.

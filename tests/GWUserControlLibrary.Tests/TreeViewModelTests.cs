@@ -74,5 +74,17 @@ namespace AlarmCenter.GWUserControlLibrary.Tests
             Assert.Equal(armed, parent.EquipBuFang);
             Assert.Equal(armed, root.EquipBuFang);
         }
+
+        [Fact]
+        public void EquipTreeInitializeWalksANodeMadeWithoutArguments()
+        {
+            var root = new GWEquipTreeItemViewModel("root", "", false);
+            root.Children.Add(new GWEquipTreeItemViewModel { EquipItemState = EquipState.Offline, EquipBuFang = false });
+
+            root.Initialize();
+
+            Assert.Equal(EquipState.Offline, root.EquipItemState);
+            Assert.Equal(false, root.EquipBuFang);
+        }
     }
 }
