@@ -100,6 +100,7 @@ namespace AlarmCenter.GWUserControlLibrary
 
         public GWEquipTreeItemViewModel()
         {
+            this.Children = new List<GWEquipTreeItemViewModel>();
         }
         /// <summary>
         /// Both constructors leave an empty Children list, so Initialize can walk any node.
@@ -112,7 +113,7 @@ namespace AlarmCenter.GWUserControlLibrary
             this.Children = new List<GWEquipTreeItemViewModel>();
         }
 
-        private List<GWEquipTreeItemViewModel> _items = new List<GWEquipTreeItemViewModel>();
+        private List<GWEquipTreeItemViewModel> _items;
         public List<GWEquipTreeItemViewModel> Children
         {
             get { return _items; }
