@@ -18,13 +18,11 @@ namespace AlarmCenter.GWUserControlLibrary
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            bool stop = true;
             bool? o = (bool?)value;
             string rtn = "";
-             bool u;
-            if ( o == null) { rtn = ResourceService.GetString("AlarmCenter.BuFangState.PatialBuFang"); }
-            else if ((u = o.Value) == false) { rtn = ResourceService.GetString("AlarmCenter.BuFangState.CheFang"); }
-            else if (o.Value == stop) { rtn = ResourceService.GetString("AlarmCenter.BuFangState.BuFang"); }
+            if (o == null) { rtn = ResourceService.GetString("AlarmCenter.BuFangState.PatialBuFang"); }
+            else if (o.Value == false) { rtn = ResourceService.GetString("AlarmCenter.BuFangState.CheFang"); }
+            else { rtn = ResourceService.GetString("AlarmCenter.BuFangState.BuFang"); }
             return rtn;
         }
 
@@ -68,84 +66,83 @@ namespace AlarmCenter.GWUserControlLibrary
             // Null or blank input yields two empty dictionaries. Callers treat that as "whole
             // equipment".
             if (string.IsNullOrWhiteSpace(ceDianConfigStr)) return;
-            string[] s1 = ceDianConfigStr.Split(new char[] { '+' });
-            char[] spliter2 = new char[] { '(', ')', ',' };
-            int lasteqpno = -1;
-            for (int i = 0; i < s1.Length; i++)
+            string[] groups = ceDianConfigStr.Split(new char[] { '+' });
+            char[] itemSeparators = new char[] { '(', ')', ',' };
+            int lastEqpNo = -1;
+            for (int i = 0; i < groups.Length; i++)
             {
-                var s = s1[i];
-                var s2 = s.Split(spliter2);
-                for (int j =0;j < s2.Length; j++)
+                var items = groups[i].Split(itemSeparators);
+                for (int j =0;j < items.Length; j++)
                 {
                     // A blank piece, such as the one left after a trailing ')', ends the current
                     // group. Items after it in the same group are ignored.
-                    if (string.IsNullOrWhiteSpace(s2[j])) break;
+                    if (string.IsNullOrWhiteSpace(items[j])) break;
                     // Later items attach to the most recently parsed equipment number. A repeated
                     // equipment number reuses its existing entry.
-                    if (j == 0 && int.TryParse(s2[0],out lasteqpno) && !dicEqpNo_CeDianTypes.Keys.Contains(lasteqpno))
+                    if (j == 0 && int.TryParse(items[0],out lastEqpNo) && !dicEqpNo_CeDianTypes.Keys.Contains(lastEqpNo))
                     {
-                        dicEqpNo_CeDianTypes.Add(lasteqpno, new List<string>());
+                        dicEqpNo_CeDianTypes.Add(lastEqpNo, new List<string>());
                     }
                     if (j > 0)
                     {
-                        string[] th1 = s2[j].Split('_');
-                        if (th1.Length == 1)
+                        string[] itemParts = items[j].Split('_');
+                        if (itemParts.Length == 1)
                         {
-                            string tcedtp = th1[0][0].ToString().ToUpper();
+                            string ceDianType = itemParts[0][0].ToString().ToUpper();
                             // A bare letter after numbered items clears the list, which widens the
                             // selection back to all points. Order matters: "C,C3" ends up as [3],
                             // but "C3,C" ends up as [].
-                            if (th1[0].Length == 1)//如果只有一个字母段
+                            if (itemParts[0].Length == 1)//如果只有一个字母段
                             {
-                                if (!dicEqpNo_CeDianTypes[lasteqpno].Contains(tcedtp))
+                                if (!dicEqpNo_CeDianTypes[lastEqpNo].Contains(ceDianType))
                                 {
-                                    dicEqpNo_CeDianTypes[lasteqpno].Add(tcedtp); ;
-                                    dicEqpNoCeDianType_CeDianNos.Add(lasteqpno.ToString() + tcedtp, new List<int>());
+                                    dicEqpNo_CeDianTypes[lastEqpNo].Add(ceDianType);
+                                    dicEqpNoCeDianType_CeDianNos.Add(lastEqpNo.ToString() + ceDianType, new List<int>());
                                 }
                                 else
                                 {
-                                    dicEqpNoCeDianType_CeDianNos[lasteqpno.ToString() + tcedtp].Clear();
+                                    dicEqpNoCeDianType_CeDianNos[lastEqpNo.ToString() + ceDianType].Clear();
                                 }
                             }
-                            else if (th1[0].Length > 1)
+                            else if (itemParts[0].Length > 1)
                             {
-                                int cedstart;
-                                if (int.TryParse(th1[0].Substring(1), out cedstart))
+                                int ceDianNo;
+                                if (int.TryParse(itemParts[0].Substring(1), out ceDianNo))
                                 {
-                                    if (!dicEqpNo_CeDianTypes[lasteqpno].Contains(tcedtp))
+                                    if (!dicEqpNo_CeDianTypes[lastEqpNo].Contains(ceDianType))
                                     {
-                                        dicEqpNo_CeDianTypes[lasteqpno].Add(tcedtp);
-                                        dicEqpNoCeDianType_CeDianNos.Add(lasteqpno.ToString() + tcedtp, new List<int> { cedstart });
+                                        dicEqpNo_CeDianTypes[lastEqpNo].Add(ceDianType);
+                                        dicEqpNoCeDianType_CeDianNos.Add(lastEqpNo.ToString() + ceDianType, new List<int> { ceDianNo });
                                     }
                                     else
                                     {
-                                        dicEqpNoCeDianType_CeDianNos[lasteqpno.ToString() + tcedtp].Add(cedstart);
+                                        dicEqpNoCeDianType_CeDianNos[lastEqpNo.ToString() + ceDianType].Add(ceDianNo);
                                     }
                                 }
                             }
                         }
-                        if (th1.Length == 2)
+                        if (itemParts.Length == 2)
                         {
-                            string tcedtp = th1[0][0].ToString().ToUpper();
+                            string ceDianType = itemParts[0][0].ToString().ToUpper();
                             int start;
                             int end;
-                            if (int.TryParse(th1[0].Substring(1), out start) && int.TryParse(th1[1],out end))
+                            if (int.TryParse(itemParts[0].Substring(1), out start) && int.TryParse(itemParts[1],out end))
                             {
-                                List<int> tlist = new List<int>();
+                                List<int> rangeNos = new List<int>();
                                 // Bounds are inclusive. When start is greater than end, the range
                                 // adds no numbers.
                                 for (int k = start; k <= end; k++)
                                 {
-                                    tlist.Add(k);
+                                    rangeNos.Add(k);
                                 }
-                                if (!dicEqpNo_CeDianTypes[lasteqpno].Contains(tcedtp))
+                                if (!dicEqpNo_CeDianTypes[lastEqpNo].Contains(ceDianType))
                                 {
-                                    dicEqpNo_CeDianTypes[lasteqpno].Add(tcedtp);
-                                    dicEqpNoCeDianType_CeDianNos.Add(lasteqpno.ToString() + tcedtp, tlist);
+                                    dicEqpNo_CeDianTypes[lastEqpNo].Add(ceDianType);
+                                    dicEqpNoCeDianType_CeDianNos.Add(lastEqpNo.ToString() + ceDianType, rangeNos);
                                 }
                                 else
                                 {
-                                    dicEqpNoCeDianType_CeDianNos[lasteqpno.ToString() + tcedtp].AddRange(tlist);
+                                    dicEqpNoCeDianType_CeDianNos[lastEqpNo.ToString() + ceDianType].AddRange(rangeNos);
                                 }
                             }
                         }
@@ -162,11 +159,11 @@ namespace AlarmCenter.GWUserControlLibrary
         {
             var rtn = new Dictionary<int, EventConfigProperties>();
             if (!DataCenter.DataCenter.db_ProxyIsOk) return rtn;
-            string sql0 = "SELECT [ID],[SnapshotName],[SnapshotLevelMin],[SnapshotLevelMax],[IconRes] FROM [GWSnapshotConfig] WHERE ([IsShow]=1) ORDER BY [ID]";
-            var dt0 = AlarmCenter.DataCenter.DataCenter.db_proxy.GetDataTableFromSQL(sql0);
-            if (dt0 != null && dt0.Rows.Count > 0)
+            string sql = "SELECT [ID],[SnapshotName],[SnapshotLevelMin],[SnapshotLevelMax],[IconRes] FROM [GWSnapshotConfig] WHERE ([IsShow]=1) ORDER BY [ID]";
+            var dt = AlarmCenter.DataCenter.DataCenter.db_proxy.GetDataTableFromSQL(sql);
+            if (dt != null && dt.Rows.Count > 0)
             {
-                foreach (System.Data.DataRow dr in dt0.Rows)
+                foreach (System.Data.DataRow dr in dt.Rows)
                 {
                     // int.Parse throws on a non-numeric level or ID cell, which aborts the whole
                     // load.
@@ -205,8 +202,7 @@ namespace AlarmCenter.GWUserControlLibrary
             try
             {
                 Uri u = new Uri(root + iconRes, UriKind.Absolute);
-                BitmapImage Image = new BitmapImage(u);
-                return Image;
+                return new BitmapImage(u);
             }
             catch (SystemException)
             {

@@ -16,12 +16,12 @@ namespace AlarmCenter.GWUserControlLibrary
         {
             // The value is unboxed directly, so a null or non-bool first binding throws instead of
             // giving a default colour.
-            bool bIsAching = (bool)value[0];
-            string zbz = value[1].ToString();
+            bool bIsAlarming = (bool)value[0];
+            string valueText = value[1].ToString();
             SolidColorBrush brush = new SolidColorBrush();
-            if (bIsAching)
+            if (bIsAlarming)
                 brush.Color = Colors.Red;
-            else if (zbz.Contains('*'))
+            else if (valueText.Contains('*'))
                 brush.Color = Colors.Gray;
             else 
                 brush.Color = Colors.LimeGreen;
@@ -41,12 +41,12 @@ namespace AlarmCenter.GWUserControlLibrary
     {
         public object Convert(object[] value, Type targetType, object parameter, CultureInfo culture)
         {
-            bool bIsAching = (bool)value[0];
-            string zbz = value[1].ToString();
+            bool bIsAlarming = (bool)value[0];
+            string valueText = value[1].ToString();
             SolidColorBrush brush = new SolidColorBrush();
-            if (bIsAching)
+            if (bIsAlarming)
                 brush.Color = Colors.Red;
-            else if (zbz.StartsWith("unknow"))
+            else if (valueText.StartsWith("unknow"))
                 brush.Color = Colors.Gray;
             else
                 brush.Color = Colors.LimeGreen;
