@@ -90,21 +90,21 @@ namespace AlarmCenter.GWUserControlLibrary
 
         public static FooViewModel GetNodeOfPath(List<FooViewModel> roots, string pathConfig)
         {
-            string[] vv = pathConfig.Split('%');
-            List<FooViewModel> currentLeveL = roots;
+            string[] segments = pathConfig.Split('%');
+            List<FooViewModel> currentLevel = roots;
             FooViewModel node = null;
-            for (int i = 0; i < vv.Length; i++)
+            for (int i = 0; i < segments.Length; i++)
             {
                 // Segments are trimmed and matched by exact, case-sensitive name; "A%%B" gives an
                 // empty-named middle node.
-                string sNode = vv[i].Trim();
-                node = GetLevelNode(currentLeveL, sNode);
+                string sNode = segments[i].Trim();
+                node = GetLevelNode(currentLevel, sNode);
                 if (node == null)
                 {
                     node = new FooViewModel(sNode);
-                    currentLeveL.Add(node);
+                    currentLevel.Add(node);
                 }
-                currentLeveL = node.Children;
+                currentLevel = node.Children;
             }
             // Split returns at least one part, so the result is never null.
             return node;
@@ -112,11 +112,11 @@ namespace AlarmCenter.GWUserControlLibrary
 
         private static FooViewModel GetLevelNode(List<FooViewModel> levelNodes, string nodeName)
         {
-            foreach (var rootNode in levelNodes)
+            foreach (var levelNode in levelNodes)
             {
-                if (rootNode.Name == nodeName)
+                if (levelNode.Name == nodeName)
                 {
-                    return rootNode;
+                    return levelNode;
                 }
             }
             return null;

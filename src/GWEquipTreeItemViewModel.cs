@@ -113,11 +113,11 @@ namespace AlarmCenter.GWUserControlLibrary
             this.Children = new List<GWEquipTreeItemViewModel>();
         }
 
-        private List<GWEquipTreeItemViewModel> _items;
+        private List<GWEquipTreeItemViewModel> _children;
         public List<GWEquipTreeItemViewModel> Children
         {
-            get { return _items; }
-            set { _items = value; }
+            get { return _children; }
+            set { _children = value; }
         }
 
         private GWEquipTreeItemViewModel _parent;
@@ -183,26 +183,26 @@ namespace AlarmCenter.GWUserControlLibrary
             if (this.Children.Count > 0)
             {
                 bool? eb;
-                int bunDefeContinueCount = 0;
-                int bunDefeBreakCount = 0;
+                int buFangCount = 0;
+                int cheFangCount = 0;
                 for (int i = 0; i < this.Children.Count; i++)
                 {
                     // Null children count as neither armed nor disarmed, so any null child makes
                     // the parent null.
                     if (this.Children[i].EquipBuFang.GetValueOrDefault() && this.Children[i].EquipBuFang.HasValue)
                     {
-                        bunDefeContinueCount++;
+                        buFangCount++;
                     }
                     if (!this.Children[i].EquipBuFang.GetValueOrDefault() && this.Children[i].EquipBuFang.HasValue)
                     {
-                        bunDefeBreakCount++;
+                        cheFangCount++;
                     }
                 }
                 // Three children armed gives true, all three disarmed gives false, and two armed
                 // with one disarmed gives null.
-                if (bunDefeContinueCount == this.Children.Count)
+                if (buFangCount == this.Children.Count)
                     eb = true;
-                else if (bunDefeBreakCount == this.Children.Count)
+                else if (cheFangCount == this.Children.Count)
                     eb = false;
                 else
                     eb = null;

@@ -89,8 +89,8 @@ namespace AlarmCenter.GWUserControlLibrary
 
             // The first character of plStr is dropped before splitting on '_'. "P12_7" gives the
             // page id "12" and the device part "7".
-            string[] mPLArrt = plStr.Substring(1).Split("_".ToCharArray());
-            string targetEpidAmid = mPLArrt[0];
+            string[] parts = plStr.Substring(1).Split("_".ToCharArray());
+            string targetEpidAmid = parts[0];
             // The page is rebuilt only when none is shown or a different page is asked for, so
             // repeated requests for the same page keep its current state.
             if (currentIPage == null || currentIPage.EPID_AMID != targetEpidAmid)
@@ -99,11 +99,11 @@ namespace AlarmCenter.GWUserControlLibrary
                 ClickShowPageTree(targetEpidAmid);
             }
 
-            if (currentIPage != null && mPLArrt.Length > 1)
+            if (currentIPage != null && parts.Length > 1)
             {
                 // The device part goes to the inner page with a "D" prefix. "P12_7" sends "D7" to
                 // page "12".
-                currentIPage.DoAttach(string.Format("D{0}", mPLArrt[1]));
+                currentIPage.DoAttach(string.Format("D{0}", parts[1]));
             }
         }
 
@@ -143,7 +143,7 @@ namespace AlarmCenter.GWUserControlLibrary
 
             // A blank pageXmlName switches the control to the device tree, which has no page area
             // on the right.
-            isPageTree = string.IsNullOrWhiteSpace(pageXmlName) ? false : true;
+            isPageTree = !string.IsNullOrWhiteSpace(pageXmlName);
             // Paths are relative to the application root and start with a backslash, so they are
             // joined to appRootPath by plain concatenation.
             treeFilePath = isPageTree ? string.Format(@"\data\AlarmCenter\GWPageTree\{0}.xml", pageXmlName) :
@@ -209,8 +209,6 @@ namespace AlarmCenter.GWUserControlLibrary
         private List<GWEquipTreeItemViewModel> CreateRoots()
         {
             List<GWEquipTreeItemViewModel> roots = new List<GWEquipTreeItemViewModel>();
-            GWEquipTreeItemViewModel root = null;
-
             var nodes = xd.DocumentElement.ChildNodes;
             foreach (var node in nodes)
             {
@@ -225,9 +223,8 @@ namespace AlarmCenter.GWUserControlLibrary
                     // reached through them.
                     if (IsShowAllNodes || rootModel != null)
                     {
-                        root = rootModel;
-                        root.Initialize();
-                        roots.Add(root);
+                        rootModel.Initialize();
+                        roots.Add(rootModel);
                     }
                 }
             }
@@ -331,9 +328,9 @@ namespace AlarmCenter.GWUserControlLibrary
                     bng.Source = eqpItem.EquipItem;
                     BindingOperations.SetBinding(model, GWEquipTreeItemViewModel.EquipItemStateProperty, bng);
 
-                    Binding bng11 = new Binding("m_Bufang");
-                    bng11.Source = eqpItem.EquipItem;
-                    BindingOperations.SetBinding(model, GWEquipTreeItemViewModel.EquipBuFangProperty, bng11);
+                    Binding bngBuFang = new Binding("m_Bufang");
+                    bngBuFang.Source = eqpItem.EquipItem;
+                    BindingOperations.SetBinding(model, GWEquipTreeItemViewModel.EquipBuFangProperty, bngBuFang);
 
                     #region 绑定设备名称
                     // The name is bound to the live device name only when the XML gives none.
@@ -341,9 +338,9 @@ namespace AlarmCenter.GWUserControlLibrary
                     // configuration.
                     if (string.IsNullOrWhiteSpace(name))
                     {
-                        Binding bng2 = new Binding("m_EquipNm");
-                        bng2.Source = eqpItem.EquipItem;
-                        BindingOperations.SetBinding(model, GWEquipTreeItemViewModel.NameProperty, bng2);
+                        Binding bngName = new Binding("m_EquipNm");
+                        bngName.Source = eqpItem.EquipItem;
+                        BindingOperations.SetBinding(model, GWEquipTreeItemViewModel.NameProperty, bngName);
                         model.IsNameAutoBind = true;
                     }
                     #endregion
@@ -374,14 +371,13 @@ namespace AlarmCenter.GWUserControlLibrary
         /// <param name="e"></param>
         private void TextBlockName_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            var DataContext = (sender as StackPanel).DataContext;
-            GWEquipTreeItemViewModel model = DataContext as GWEquipTreeItemViewModel;
-            XmlAttributeCollection mXAC = model.tag;
+            GWEquipTreeItemViewModel model = (sender as StackPanel).DataContext as GWEquipTreeItemViewModel;
+            XmlAttributeCollection attributes = model.tag;
             // A non-empty ClickShowPage takes priority over any device configured on the node.
-            string dataRef = mXAC["ClickShowPage"]?.Value;
+            string dataRef = attributes["ClickShowPage"]?.Value;
             if (string.IsNullOrWhiteSpace(dataRef))
             {
-                string eqpNo = mXAC["EquipNo"]?.Value;
+                string eqpNo = attributes["EquipNo"]?.Value;
                 if (!string.IsNullOrWhiteSpace(eqpNo))//判断是否配置了关联的设备
                 {
                     #region 提取点击的设备的信息
@@ -400,7 +396,7 @@ namespace AlarmCenter.GWUserControlLibrary
                     else
                     {
                         string equipNm = model.Name;
-                        string cedianConfig = mXAC["CeDianConfig"]?.Value;
+                        string cedianConfig = attributes["CeDianConfig"]?.Value;
                         // The view reference has the form "E:<CeDianConfig>/<name>". For example,
                         // CeDianConfig "Ups" on a node named "UPS1" loads "E:Ups/UPS1".
                         if (!string.IsNullOrWhiteSpace(cedianConfig))//判断是否配置了点击后要显示的页面
@@ -412,13 +408,12 @@ namespace AlarmCenter.GWUserControlLibrary
             }
             else
             {
-
-                                // The device tree hands the reference to the global view loader,
-                                // while a page tree shows it in its own right-hand area.
-                                if(!isPageTree)
-                                    DataCenter.DataCenter.LoadView(dataRef);
-                                else
-                                    ClickShowPageTree(dataRef);
+                // The device tree hands the reference to the global view loader, while a page tree
+                // shows it in its own right-hand area.
+                if(!isPageTree)
+                    DataCenter.DataCenter.LoadView(dataRef);
+                else
+                    ClickShowPageTree(dataRef);
             }
 
         }
@@ -433,8 +428,8 @@ namespace AlarmCenter.GWUserControlLibrary
             if (currentIPage != null)
                 currentIPage.Dispose();
             currentIPage = GWPageViewContent.ConstructGWPageContent(clickShowPage);
-                gridPage.Children.Clear();
-                gridPage.Children.Add(currentIPage as UIElement);
+            gridPage.Children.Clear();
+            gridPage.Children.Add(currentIPage as UIElement);
         }
 
         /// <summary>
@@ -461,8 +456,7 @@ namespace AlarmCenter.GWUserControlLibrary
                 if (xe == null || roots[k].tag != xe.Attributes)
                     continue;
                 GWEquipTreeItemViewModel model = roots[k++];
-                string isEp = model.IsExpanded.ToString();
-                xe.SetAttribute("IsExpanded", isEp);
+                xe.SetAttribute("IsExpanded", model.IsExpanded.ToString());
 
                 XmlAttributeCollection xnc = model.tag;
                 // Only a non-blank Name is written back, so a name bound to the device is not
@@ -491,8 +485,8 @@ namespace AlarmCenter.GWUserControlLibrary
             if (currentUser.IsAdministrator ||
                 currentUser.CanOpen2Addin("AlarmCenter.WPFConfig.WPFConfigViewContent"))
             {
-                StackPanel dataContext = sender as StackPanel;
-                GWEquipTreeItemViewModel model = dataContext.DataContext as GWEquipTreeItemViewModel;
+                StackPanel panel = sender as StackPanel;
+                GWEquipTreeItemViewModel model = panel.DataContext as GWEquipTreeItemViewModel;
                 // The dialog is modal and edits the clicked node's model.
                 SetWindow win = new SetWindow(model);
                 win.ShowDialog();
