@@ -139,13 +139,13 @@ namespace AlarmCenter.GWUserControlLibrary
 
                 // A null list, returned when the proxy is down or the range is reversed, still
                 // clears the chart below.
-                List<mySeriesPoint> m_PointList = LoadHistoryCurveData(bDay, eDay, 1, EquipNo, YcpNo);
+                List<mySeriesPoint> pointList = LoadHistoryCurveData(bDay, eDay, 1, EquipNo, YcpNo);
 
-                AddCurveDataInHistoryChart(HsChart, m_PointList);
+                AddCurveDataInHistoryChart(HsChart, pointList);
 
-                if (m_PointList != null)
+                if (pointList != null)
                 {
-                    m_PointList.Clear();
+                    pointList.Clear();
                 }
             }
         }
@@ -162,15 +162,15 @@ namespace AlarmCenter.GWUserControlLibrary
                 return null;
 
             List<byte> byteList = new List<byte>(131072);
-            List<mySeriesPoint> MyHistoryPointList = new List<mySeriesPoint>(131072);
-            mySeriesPoint firstPoint = new mySeriesPoint();
-            int isFirstPoint = 0;
+            List<mySeriesPoint> historyPointList = new List<mySeriesPoint>(131072);
+            mySeriesPoint lastPoint = new mySeriesPoint();
+            int decodedCount = 0;
 
             // Only dates are compared, so the times of day in BgnT and EndT do not limit the
             // range.
             while (BgnT.Date <= EndT.Date)
             {
-                DateTime adt = new DateTime();
+                DateTime pointTime = new DateTime();
                 float val = 0;
                 byteList.Clear();
 
@@ -184,7 +184,7 @@ namespace AlarmCenter.GWUserControlLibrary
 
                 BgnT = BgnT.AddDays(1);
 
-                bool flag = false;
+                bool headerSeen = false;
 
                 int i = 0;
 
@@ -194,7 +194,7 @@ namespace AlarmCenter.GWUserControlLibrary
                 {
                     // Once exactly one point has been decoded, a later 8-byte record starting 0xff
                     // 0x17 is skipped.
-                    if (isFirstPoint == 1)
+                    if (decodedCount == 1)
                     {
                         if (bBuff[i] == 0xff && bBuff[i + 1] == 0x17)
                         {
@@ -208,18 +208,18 @@ namespace AlarmCenter.GWUserControlLibrary
                     // previous run.
                     if (bBuff[i] == 0xfe)
                     {
-                        flag = true;
+                        headerSeen = true;
 
                         // Every run after the first also repeats the previous last point's time
                         // with a NaN value, which ends the earlier segment there.
-                        if (isFirstPoint > 0)
+                        if (decodedCount > 0)
                         {
-                            mySeriesPoint spFirst = new mySeriesPoint();
-                            spFirst.datetime = firstPoint.datetime;
-                            spFirst.SeriesPointType = 1;
-                            spFirst.value = float.NaN;
+                            mySeriesPoint spRunEnd = new mySeriesPoint();
+                            spRunEnd.datetime = lastPoint.datetime;
+                            spRunEnd.SeriesPointType = 1;
+                            spRunEnd.value = float.NaN;
 
-                            MyHistoryPointList.Add(spFirst);
+                            historyPointList.Add(spRunEnd);
                         }
 
                         // The time is added to midnight, e.g. bytes 0x0E 0x1E 0x05 give 14:30:05.
@@ -227,11 +227,9 @@ namespace AlarmCenter.GWUserControlLibrary
                         filedate = filedate.AddMinutes(bBuff[i + 2]);
                         filedate = filedate.AddSeconds(bBuff[i + 3]);
 
-                        adt = filedate;
+                        pointTime = filedate;
 
-                        byte[] vbytes = new byte[4] { bBuff[i + 4], bBuff[i + 5], bBuff[i + 6], bBuff[i + 7] };
-
-                        byte[] bytes = vbytes;
+                        byte[] bytes = new byte[4] { bBuff[i + 4], bBuff[i + 5], bBuff[i + 6], bBuff[i + 7] };
 
                         mySeriesPoint sp = new mySeriesPoint();
                         sp.SeriesPointType = 0;
@@ -245,10 +243,10 @@ namespace AlarmCenter.GWUserControlLibrary
                         spbreak.datetime = sp.datetime;
                         spbreak.value = float.NaN;
 
-                        MyHistoryPointList.Add(spbreak);
-                        MyHistoryPointList.Add(sp);
+                        historyPointList.Add(spbreak);
+                        historyPointList.Add(sp);
 
-                        firstPoint = sp;
+                        lastPoint = sp;
 
                         i += 8;
 
@@ -256,24 +254,22 @@ namespace AlarmCenter.GWUserControlLibrary
                         // start of the day.
                         filedate = filedate.Date;
 
-                        isFirstPoint++;
+                        decodedCount++;
                         continue;
                     }
 
                     // 0xff is an absolute value that continues the line without a break.
                     if (bBuff[i] == 0xff)
                     {
-                        flag = true;
+                        headerSeen = true;
 
                         filedate = filedate.AddHours(bBuff[i + 1]);
                         filedate = filedate.AddMinutes(bBuff[i + 2]);
                         filedate = filedate.AddSeconds(bBuff[i + 3]);
 
-                        adt = filedate;
+                        pointTime = filedate;
 
-                        byte[] vbytes = new byte[4] { bBuff[i + 4], bBuff[i + 5], bBuff[i + 6], bBuff[i + 7] };
-
-                        byte[] bytes = vbytes;
+                        byte[] bytes = new byte[4] { bBuff[i + 4], bBuff[i + 5], bBuff[i + 6], bBuff[i + 7] };
 
                         mySeriesPoint sp = new mySeriesPoint();
                         sp.SeriesPointType = 1;
@@ -282,21 +278,21 @@ namespace AlarmCenter.GWUserControlLibrary
 
                         val = sp.value;
 
-                        MyHistoryPointList.Add(sp);
+                        historyPointList.Add(sp);
 
                         i += 8;
 
                         filedate = filedate.Date;
 
-                        firstPoint = sp;
+                        lastPoint = sp;
 
-                        isFirstPoint++;
+                        decodedCount++;
                         continue;
                     }
 
                     // Bytes before the first header of each day's file cannot be decoded and are
-                    // skipped one at a time. flag is reset for every day.
-                    if (flag == false)
+                    // skipped one at a time. headerSeen is reset for every day.
+                    if (headerSeen == false)
                     {
                         i += 1;
                         continue;
@@ -307,8 +303,8 @@ namespace AlarmCenter.GWUserControlLibrary
                     // A delta is seconds since the previous point, then a change in tenths. A
                     // value below 128 adds; 128 and above subtracts (byte - 128). E.g. 5, 0x83
                     // means 5 s later and 0.3 lower.
-                    adt = adt.AddSeconds(bBuff[i]);
-                    sp1.datetime = adt.ToOADate();
+                    pointTime = pointTime.AddSeconds(bBuff[i]);
+                    sp1.datetime = pointTime.ToOADate();
 
                     if (bBuff[i + 1] < 128)
                     {
@@ -321,19 +317,19 @@ namespace AlarmCenter.GWUserControlLibrary
 
                     val = sp1.value;
 
-                    MyHistoryPointList.Add(sp1);
+                    historyPointList.Add(sp1);
 
                     i += 2;
 
-                    firstPoint = sp1;
+                    lastPoint = sp1;
 
-                    isFirstPoint++;
+                    decodedCount++;
                 }
             }
 
             byteList.Clear();
 
-            return MyHistoryPointList;
+            return historyPointList;
         }
 
         private static void SetHistoryChartProperties(MSChartUC historyChart)

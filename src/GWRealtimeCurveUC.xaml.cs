@@ -63,7 +63,7 @@ namespace AlarmCenter.GWUserControlLibrary
             // The lists are created only here, so until Loaded runs they stay null;
             // ClearCurvePoints checks for that.
             lstRealValue = new List<double>(RealCurveMaxPointsLength);
-            lstRealTimestanp = new List<double>(RealCurveMaxPointsLength);
+            lstRealTimestamp = new List<double>(RealCurveMaxPointsLength);
 
             //开启实时曲线绘制
             StartCurve();
@@ -132,7 +132,7 @@ namespace AlarmCenter.GWUserControlLibrary
             //清除内存
             if (lstRealValue != null)
             {
-                lstRealTimestanp.Clear();
+                lstRealTimestamp.Clear();
                 lstRealValue.Clear();
             }
 
@@ -185,7 +185,7 @@ namespace AlarmCenter.GWUserControlLibrary
             if (lstRealValue.Count == RealCurveMaxPointsLength)
             {
                 lstRealValue.RemoveAt(0); //移除第1个点,保证之后的Add会将点添加至末尾(倒数第1)
-                lstRealTimestanp.RemoveAt(0);
+                lstRealTimestamp.RemoveAt(0);
                 RtChart.RemoveSeries1Point(0);
             }
 
@@ -193,9 +193,9 @@ namespace AlarmCenter.GWUserControlLibrary
             lstRealValue.Add(YValue);
             // X values are OLE Automation dates, in days, to match the DateTime X value type set
             // in SetRealtimeChartProperties.
-            lstRealTimestanp.Add(DateTime.Now.ToOADate());
+            lstRealTimestamp.Add(DateTime.Now.ToOADate());
 
-            RtChart.AddSeries1XYPoint(lstRealTimestanp.Last(), lstRealValue.Last());
+            RtChart.AddSeries1XYPoint(lstRealTimestamp.Last(), lstRealValue.Last());
 
             //控制显示最近的点记录
             double maxValue = lstRealValue.Max(); //最大值
@@ -205,10 +205,10 @@ namespace AlarmCenter.GWUserControlLibrary
             RtChart.SetChartAxisYMinMaxValue(minValue, maxValue);
 
             //横坐标及标签
-            RtChart.AxisXMinimum = lstRealTimestanp[0];
+            RtChart.AxisXMinimum = lstRealTimestamp[0];
             // The X range runs from the oldest visible point for 110% of RealCurveLenth; with 300
             // s the axis spans 330 s, leaving a gap to the right of the newest point.
-            RtChart.AxisXMaximum = DateTime.FromOADate(lstRealTimestanp[0]).AddSeconds(RealCurveLenth * 1.1).ToOADate(); //加0.1预留比例
+            RtChart.AxisXMaximum = DateTime.FromOADate(lstRealTimestamp[0]).AddSeconds(RealCurveLenth * 1.1).ToOADate(); //加0.1预留比例
 
             //设置chart点的样式
             var strPointLabel = "        #VALY{0.###} " + YcpUnit;
@@ -227,11 +227,11 @@ namespace AlarmCenter.GWUserControlLibrary
             // point is cleared below, so exactly one value is shown.
             DataPoint point = RtChart.Series1.Points.Last();
             point.Label = pointLabel;
-            point.LabelForeColor = bAlarm ? System.Drawing.Color.Red : System.Drawing.Color.Lime; ;
+            point.LabelForeColor = bAlarm ? System.Drawing.Color.Red : System.Drawing.Color.Lime;
             // A marker size of 0 hides the marker, so a circle appears only while the reading is
             // in alarm.
             point.MarkerSize = bAlarm ? 3 : 0;
-            point.MarkerColor = bAlarm ? System.Drawing.Color.Red : System.Drawing.Color.Lime; ;
+            point.MarkerColor = bAlarm ? System.Drawing.Color.Red : System.Drawing.Color.Lime;
             point.MarkerStyle = MarkerStyle.Circle;
 
             if (RtChart.Series1.Points.Count >= 2)
@@ -255,7 +255,7 @@ namespace AlarmCenter.GWUserControlLibrary
         /// <summary>
         ///     实时曲线X值(时间轴)序列
         /// </summary>
-        private List<double>  lstRealTimestanp;
+        private List<double>  lstRealTimestamp;
 
         /// <summary>
         ///     设备号

@@ -341,7 +341,7 @@ namespace AlarmCenter.GWUserControlLibrary
             chartArea1.AxisY.LineColor = System.Drawing.Color.White;
             chartArea1.AxisY.MajorGrid.LineColor = System.Drawing.Color.FromArgb(80, 80, 80);
             chartArea1.AxisY.MajorTickMark.LineColor = System.Drawing.Color.White;
-            chartArea1.AxisY.MajorTickMark.Size = (float)(0.5);
+            chartArea1.AxisY.MajorTickMark.Size = 0.5f;
 
             chartArea1.BackColor = System.Drawing.Color.FromArgb(30, 30, 30);
             chartArea1.BackSecondaryColor = System.Drawing.Color.FromArgb(45, 45, 45);
