@@ -260,9 +260,8 @@ namespace AlarmCenter.GWUserControlLibrary
                 //异步发送短信
                 if (isSendSMS)
                 {
-                    foreach (var v in clSNN)
+                    foreach (var snn in clSNN)
                     {
-                        var snn = v as SMSNameNo;
                         // Each text is formatted from the event message, handling note and
                         // confirming user.
                         string EvtMsg = ResourceService.GetString("AlarmCenter.AddIn.RealTimeEventPad.EvtMsgFmt");

@@ -158,14 +158,14 @@ namespace AlarmCenter.GWUserControlLibrary
                     // The parser is expected to add a "{equip}C" key whenever C is listed. An
                     // empty number list means all points, and a listed number absent from
                     // YCItemDict throws.
-                    List<int> list2 = dicDian[key];
-                    if (list2.Count == 0)
+                    List<int> pointNos = dicDian[key];
+                    if (pointNos.Count == 0)
                     {
                         ycitems.AddRange(equipItem.YCItemDict.Values);
                     }
                     else
                     {
-                        foreach (int ycNo in list2)
+                        foreach (int ycNo in pointNos)
                         {
                             ycitems.Add(equipItem.YCItemDict[ycNo]);
                         }
@@ -208,14 +208,14 @@ namespace AlarmCenter.GWUserControlLibrary
                 else if (list.Contains("X"))
                 {
                     string key = string.Format("{0}X", equipNo);
-                    List<int> list2 = dicDian[key];
-                    if (list2.Count == 0)
+                    List<int> pointNos = dicDian[key];
+                    if (pointNos.Count == 0)
                     {
                         yxitems.AddRange(equipItem.YXItemDict.Values);
                     }
                     else
                     {
-                        foreach (int yxNo in list2)
+                        foreach (int yxNo in pointNos)
                         {
                             yxitems.Add(equipItem.YXItemDict[yxNo]);
                         }

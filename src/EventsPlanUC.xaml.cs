@@ -145,13 +145,13 @@ namespace AlarmCenter.GWUserControlLibrary
                     {
                         // A null or empty type is looked up as the empty string.
                         string sType = string.IsNullOrEmpty(item.Type) ? string.Empty : item.Type.ToUpper();
-                        string gideNoSSType = item.Equipno.ToString() + sType;
+                        string eqpNoType = item.Equipno.ToString() + sType;
                         string[] vv = EventLevel.Split(',');
                         if (vv.Contains(item.Level.ToString()) && dicEqpNo_CeDianTypes[item.Equipno].Contains(sType))
                         {
                             // Indexed without a key check, so every listed type needs an entry
                             // under device number plus type.
-                            if (dicEqpNoCeDianType_CeDianNos[gideNoSSType].Count == 0 || dicEqpNoCeDianType_CeDianNos[gideNoSSType].Contains(item.Ycyxno))
+                            if (dicEqpNoCeDianType_CeDianNos[eqpNoType].Count == 0 || dicEqpNoCeDianType_CeDianNos[eqpNoType].Contains(item.Ycyxno))
                             {
                                 bBeAccepted = true;
                             }
@@ -177,11 +177,11 @@ namespace AlarmCenter.GWUserControlLibrary
                     else
                     {
                         string sType = string.IsNullOrEmpty(item.Type) ? string.Empty : item.Type.ToUpper();
-                        string gideNoSSType = item.Equipno.ToString() + sType;
+                        string eqpNoType = item.Equipno.ToString() + sType;
                         string[] vv = EventLevel.Split(',');
                         if (vv.Contains(item.Level.ToString()) && dicEqpNo_CeDianTypes[item.Equipno].Contains(sType))
                         {
-                            if (dicEqpNoCeDianType_CeDianNos[gideNoSSType].Count == 0 || dicEqpNoCeDianType_CeDianNos[gideNoSSType].Contains(item.Ycyxno))
+                            if (dicEqpNoCeDianType_CeDianNos[eqpNoType].Count == 0 || dicEqpNoCeDianType_CeDianNos[eqpNoType].Contains(item.Ycyxno))
                             {
                                 bBeAccepted = true;
                             }
@@ -203,7 +203,7 @@ namespace AlarmCenter.GWUserControlLibrary
             try
             {
                 string sType;
-                string gideNoSSType;
+                string eqpNoType;
                 foreach (myRealTimeEventItem item in Proxy_DataCenter.RealTimeEventList)
                 {
                     if (item != null)
@@ -223,7 +223,7 @@ namespace AlarmCenter.GWUserControlLibrary
                         else
                         {
                             sType = string.IsNullOrEmpty(item.Type) ? string.Empty : item.Type.ToUpper();
-                            gideNoSSType = item.Equipno.ToString() + sType;
+                            eqpNoType = item.Equipno.ToString() + sType;
                             if (dicEqpNo_CeDianTypes[item.Equipno].Contains(sType))
                             {
                                 // The key is the device number followed by the upper-cased type,
@@ -231,7 +231,7 @@ namespace AlarmCenter.GWUserControlLibrary
                                 // a device needs such an entry, otherwise the lookup throws and
                                 // the catch below ends the pass. An empty list accepts any point
                                 // number.
-                                if (dicEqpNoCeDianType_CeDianNos[gideNoSSType].Count == 0 || dicEqpNoCeDianType_CeDianNos[gideNoSSType].Contains(item.Ycyxno))
+                                if (dicEqpNoCeDianType_CeDianNos[eqpNoType].Count == 0 || dicEqpNoCeDianType_CeDianNos[eqpNoType].Contains(item.Ycyxno))
                                 {
                                     lstFiltered.Add(item);
                                 }
@@ -296,15 +296,7 @@ namespace AlarmCenter.GWUserControlLibrary
                 else
                 {
                     fdsPlan.Visibility = Visibility.Visible;
-                    GWFlowDocument gdoc = GWPlanButton.GetFlowDocumentOfPlanNo(sPlanNo, true);
-                    if (gdoc != null)
-                    {
-                        fdsPlan.Document = gdoc;
-                    }
-                    else
-                    {
-                        fdsPlan.Document = null;
-                    }
+                    fdsPlan.Document = GWPlanButton.GetFlowDocumentOfPlanNo(sPlanNo, true);
                 }
                 if (string.IsNullOrWhiteSpace(sEventsFiltor))
                 {

@@ -30,9 +30,9 @@ namespace AlarmCenter.GWUserControlLibrary
 
             // The page argument is "equipNo,ycNo", e.g. "5,101". Anything else leaves the page
             // without curves or a header.
-            string[] vs = eqpno_ycno.Split(new char[1] { ',' });
+            string[] parts = eqpno_ycno.Split(new char[1] { ',' });
 
-            if (vs.Length == 2 && int.TryParse(vs[0], out EquipNo) && int.TryParse(vs[1], out YcpNo))
+            if (parts.Length == 2 && int.TryParse(parts[0], out EquipNo) && int.TryParse(parts[1], out YcpNo))
             {
                 // The dictionary indexers throw if the equipment or point is missing. Only the
                 // history control checks for that first.

@@ -31,14 +31,14 @@ namespace AlarmCenter.GWUserControlLibrary
             }
             else
             {
-                Dictionary<int, List<string>> eqp_ycpno_dict;
-                Dictionary<string, List<int>> ycpno_listofeqpno_dict;
+                Dictionary<int, List<string>> dicEqpNo_CeDianTypes;
+                Dictionary<string, List<int>> dicEqpNoCeDianType_CeDianNos;
 
-                GWUserLibCommon.GetDicOfCeDianConfig(ceDianConfig, out eqp_ycpno_dict, out ycpno_listofeqpno_dict);
+                GWUserLibCommon.GetDicOfCeDianConfig(ceDianConfig, out dicEqpNo_CeDianTypes, out dicEqpNoCeDianType_CeDianNos);
 
-                if (eqp_ycpno_dict.Count == 1)
+                if (dicEqpNo_CeDianTypes.Count == 1)
                 {
-                    int equipNo = eqp_ycpno_dict.First().Key;
+                    int equipNo = dicEqpNo_CeDianTypes.First().Key;
                     string equipName = Proxy_DataCenter.EqpItemDict[equipNo].EquipItem.m_EquipNm;
 
                     this.HeaderText = equipName;

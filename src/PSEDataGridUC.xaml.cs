@@ -41,7 +41,7 @@ namespace AlarmCenter.GWUserControlLibrary
 
         /// <summary>
         /// The column list is carried as the export button's CommandParameter, so it reaches
-        /// ExportCmdExcute as its param. Null means no column list is passed.
+        /// ExportCmdExecute as its param. Null means no column list is passed.
         /// </summary>
         public List<int> Datatable2ExcelColumnIndexes
         {
@@ -62,7 +62,7 @@ namespace AlarmCenter.GWUserControlLibrary
             DtSource = null;
             Loaded += PagingSortingDataGrid_Loaded;
             _excelHelper = new ExcelHelper();
-            this.ExportExcelCmd = new RelayCommand(ExportCmdExcute, ExportCmdCanExcute);
+            this.ExportExcelCmd = new RelayCommand(ExportCmdExecute, ExportCmdCanExecute);
             this.btnToExcel.Command = ExportExcelCmd;
             this.btnToExcel.CommandParameter = null;
         }
@@ -289,7 +289,7 @@ namespace AlarmCenter.GWUserControlLibrary
                 if (start >= totalItems) start = 0;
                 for (int i = start; i < start + itemCount && i < totalItems; ++i)
                 {
-                    rowViews.Add((DataRowView)dt.DefaultView[i]);
+                    rowViews.Add(dt.DefaultView[i]);
                 }
                 return rowViews;
             }
@@ -324,7 +324,7 @@ namespace AlarmCenter.GWUserControlLibrary
             }
         }
 
-        bool ExportCmdCanExcute(object param)
+        bool ExportCmdCanExecute(object param)
         {
             // Export is enabled only when DtSource has rows.
             if (this.DtSource != null && DtSource.Rows.Count > 0)
@@ -334,14 +334,14 @@ namespace AlarmCenter.GWUserControlLibrary
             return false;
         }
 
-        void ExportCmdExcute(object param)
+        void ExportCmdExecute(object param)
         {
             var sfd = new Microsoft.Win32.SaveFileDialog() { Filter = "Excel (*.XLSX)|*.xlsx" };
-            List<int> Columns = param as List<int>;
+            List<int> columns = param as List<int>;
             if (sfd.ShowDialog().Value)
             {
                 // This exports the whole DtSource, not just the page shown.
-                if (_excelHelper.SaveToExcel(sfd.FileName, this.DtSource, Columns))
+                if (_excelHelper.SaveToExcel(sfd.FileName, this.DtSource, columns))
                 {
                     DataCenter.DataCenter.ShowInfoDialog(ResourceService.GetString("AlarmCenter.UI.Button.OK"),
                         ResourceService.GetString("AlarmCenter.bin.GWUserControlLibrary.PSEDataGrid.MsgExportExcelOK"),

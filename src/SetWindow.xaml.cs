@@ -70,10 +70,10 @@ namespace AlarmCenter.GWUserControlLibrary
         {
             // The name and arming changes are independent. Either, both or neither may apply, and
             // the window closes in every case.
-            string strnewnm = txNewName.Text;
-            int intnewnm = 0;
+            string newName = txNewName.Text;
+            int equipNo = 0;
             //设置名称
-            if (ckbChangeName.IsChecked== true && !string.IsNullOrWhiteSpace(strnewnm) && strnewnm != model.Name)
+            if (ckbChangeName.IsChecked== true && !string.IsNullOrWhiteSpace(newName) && newName != model.Name)
             {
                 var et = model.tag;
                 // An auto-bound name belongs to the equipment record, so it is renamed through the
@@ -83,14 +83,14 @@ namespace AlarmCenter.GWUserControlLibrary
                 {
                     // A non-numeric "EquipNo", or a number with no entry in EqpItemDict, skips the
                     // rename without any message.
-                    if (int.TryParse(et["EquipNo"].Value, out intnewnm) && DataCenter.Proxy_DataCenter.EqpItemDict.Keys.Contains(intnewnm))
+                    if (int.TryParse(et["EquipNo"].Value, out equipNo) && DataCenter.Proxy_DataCenter.EqpItemDict.Keys.Contains(equipNo))
                     {
-                        DataCenter.DataCenter.proxy.SetEquipNm(intnewnm, strnewnm);
+                        DataCenter.DataCenter.proxy.SetEquipNm(equipNo, newName);
                     }
                 }
                 else
                 {
-                    model.Name = strnewnm;
+                    model.Name = newName;
                     if (et["Name"] != null)
                         et["Name"].Value = model.Name;
                 }
@@ -124,8 +124,8 @@ namespace AlarmCenter.GWUserControlLibrary
         private void SetBufangOfViewModel(GWEquipTreeItemViewModel vm,bool isBufang)
         {
             var tag = vm.tag;
-            string tagEquipNo = (tag["EquipNo"]?.Value);
-            string tceConfig = (tag["CeDianConfig"]?.Value);
+            string tagEquipNo = tag["EquipNo"]?.Value;
+            string ceDianConfig = tag["CeDianConfig"]?.Value;
             int iEquipNo;
             // A failed parse leaves 0, and the lookup in the leaf method then decides whether
             // anything is sent.
@@ -139,26 +139,26 @@ namespace AlarmCenter.GWUserControlLibrary
             }
             else
             {
-                SetLeaveNodeOrOneEquipFatherNodeBufang(iEquipNo, tceConfig, isBufang);
+                SetLeafNodeOrOneEquipFatherNodeBufang(iEquipNo, ceDianConfig, isBufang);
             }
         }
         /// <summary>
         /// Arms or disarms one equipment as the point-selection string describes. An unknown
         /// equipment number sends nothing.
         /// </summary>
-        private void SetLeaveNodeOrOneEquipFatherNodeBufang(int equipNo,string ceDianConfig,bool isBufang)
+        private void SetLeafNodeOrOneEquipFatherNodeBufang(int equipNo,string ceDianConfig,bool isBufang)
         {
             myEquipItem mei;
             if (!Proxy_DataCenter.EqpItemDict.TryGetValue(equipNo, out mei))
                 return;
 
-            Dictionary<int, List<string>> dic_EqNo_CeDiants;
-            Dictionary<string, List<int>> dic_EqNoCeDianType_CeDianNos;
-            GWUserLibCommon.GetDicOfCeDianConfig(ceDianConfig,out dic_EqNo_CeDiants, out dic_EqNoCeDianType_CeDianNos );
+            Dictionary<int, List<string>> dicEqpNo_CeDianTypes;
+            Dictionary<string, List<int>> dicEqpNoCeDianType_CeDianNos;
+            GWUserLibCommon.GetDicOfCeDianConfig(ceDianConfig,out dicEqpNo_CeDianTypes, out dicEqpNoCeDianType_CeDianNos );
             string tag;
             // Only the first equipment entry is checked. If it names no point types, the whole
             // equipment is addressed with one tag, for example "E12".
-            if (dic_EqNo_CeDiants.Count == 0 || dic_EqNo_CeDiants.Values.First().Count  == 0)
+            if (dicEqpNo_CeDianTypes.Count == 0 || dicEqpNo_CeDianTypes.Values.First().Count  == 0)
             {
                 tag = string.Format("E{0}", equipNo);
                 DataCenter.DataCenter.proxy.SetParm2(equipNo, "ARMORDISARM", tag, isBufang ? "1" : "0", "S", loginUser);
@@ -168,13 +168,13 @@ namespace AlarmCenter.GWUserControlLibrary
             {
                 // Keys combine the equipment number and the type letter, for example "12C". Only
                 // types C and X are handled; any other letter in the string sends nothing here.
-                string YCtp = string.Format("{0}C", equipNo);
-                List<int> li_Ycss;
-                if (dic_EqNoCeDianType_CeDianNos.TryGetValue(YCtp, out li_Ycss))
+                string ycKey = string.Format("{0}C", equipNo);
+                List<int> ycNos;
+                if (dicEqpNoCeDianType_CeDianNos.TryGetValue(ycKey, out ycNos))
                 {
                     // An empty list means every C point of this equipment, as listed in
                     // YCItemDict.
-                    if (li_Ycss.Count == 0)
+                    if (ycNos.Count == 0)
                     {
                         foreach (int d in mei.YCItemDict.Keys)
                         {
@@ -184,7 +184,7 @@ namespace AlarmCenter.GWUserControlLibrary
                     }
                     else
                     {
-                        foreach (int d in li_Ycss)
+                        foreach (int d in ycNos)
                         {
                             // Numbers in the list that the equipment lacks are skipped, so a range
                             // wider than the real points is harmless. A sent tag looks like
@@ -198,13 +198,13 @@ namespace AlarmCenter.GWUserControlLibrary
                     }
                 }
 
-                string YXtp = string.Format("{0}X", equipNo);
-                List<int> li_Yxss;
-                if (dic_EqNoCeDianType_CeDianNos.TryGetValue(YXtp, out li_Yxss))
+                string yxKey = string.Format("{0}X", equipNo);
+                List<int> yxNos;
+                if (dicEqpNoCeDianType_CeDianNos.TryGetValue(yxKey, out yxNos))
                 {
                     // As with C: an empty list selects every X point of the equipment, for example
                     // "E12-X3".
-                    if (li_Yxss.Count == 0)
+                    if (yxNos.Count == 0)
                     {
                         foreach (int d in mei.YXItemDict.Keys)
                         {
@@ -214,7 +214,7 @@ namespace AlarmCenter.GWUserControlLibrary
                     }
                     else
                     {
-                        foreach (int d in li_Yxss)
+                        foreach (int d in yxNos)
                         {
                             if (mei.YXItemDict.Keys.Contains(d))
                             {
