@@ -48,11 +48,11 @@ namespace AlarmCenter.GWUserControlLibrary
             dpkEnd.SelectedDate = DateTime.Today;
             // A new GUID becomes the radio group name, so the four buttons share one group,
             // distinct from every other instance.
-            string now = Guid.NewGuid().ToString();
-            rabDay.GroupName = now;
-            rabWeek.GroupName = now;
-            rabMonth.GroupName = now;
-            rabSpecial.GroupName = now;
+            string groupName = Guid.NewGuid().ToString();
+            rabDay.GroupName = groupName;
+            rabWeek.GroupName = groupName;
+            rabMonth.GroupName = groupName;
+            rabSpecial.GroupName = groupName;
         }
         /// <summary>
         /// 获取当前开始结束天

@@ -146,8 +146,8 @@ namespace AlarmCenter.GWUserControlLibrary
                         // A null or empty type is looked up as the empty string.
                         string sType = string.IsNullOrEmpty(item.Type) ? string.Empty : item.Type.ToUpper();
                         string eqpNoType = item.Equipno.ToString() + sType;
-                        string[] vv = EventLevel.Split(',');
-                        if (vv.Contains(item.Level.ToString()) && dicEqpNo_CeDianTypes[item.Equipno].Contains(sType))
+                        string[] levels = EventLevel.Split(',');
+                        if (levels.Contains(item.Level.ToString()) && dicEqpNo_CeDianTypes[item.Equipno].Contains(sType))
                         {
                             // Indexed without a key check, so every listed type needs an entry
                             // under device number plus type.
@@ -178,8 +178,8 @@ namespace AlarmCenter.GWUserControlLibrary
                     {
                         string sType = string.IsNullOrEmpty(item.Type) ? string.Empty : item.Type.ToUpper();
                         string eqpNoType = item.Equipno.ToString() + sType;
-                        string[] vv = EventLevel.Split(',');
-                        if (vv.Contains(item.Level.ToString()) && dicEqpNo_CeDianTypes[item.Equipno].Contains(sType))
+                        string[] levels = EventLevel.Split(',');
+                        if (levels.Contains(item.Level.ToString()) && dicEqpNo_CeDianTypes[item.Equipno].Contains(sType))
                         {
                             if (dicEqpNoCeDianType_CeDianNos[eqpNoType].Count == 0 || dicEqpNoCeDianType_CeDianNos[eqpNoType].Contains(item.Ycyxno))
                             {
@@ -211,8 +211,8 @@ namespace AlarmCenter.GWUserControlLibrary
                         // Levels are matched as exact strings with no trimming, so "3,4" accepts
                         // level 4 but "3, 4" does not. This test applies to every device,
                         // including those with an empty type list.
-                        string[] vv = EventLevel.Split(',');
-                        if (!vv.Contains(item.Level.ToString()) || !dicEqpNo_CeDianTypes.Keys.Contains(item.Equipno))
+                        string[] levels = EventLevel.Split(',');
+                        if (!levels.Contains(item.Level.ToString()) || !dicEqpNo_CeDianTypes.Keys.Contains(item.Equipno))
                             continue;
                         // An empty type list accepts every event of the device that passed the
                         // level test.
@@ -276,17 +276,17 @@ namespace AlarmCenter.GWUserControlLibrary
                 // Text before '/' is the event filter and text after it the plan number.
                 // "51(C1,X1)/P2" shows both, "/P2" only the plan. With more than one '/' both
                 // parts stay null, so the plan and the list are hidden and the filters cleared.
-                string[] ss = EventsPlanConfig.Split('/');
+                string[] parts = EventsPlanConfig.Split('/');
                 string sPlanNo = null;
-                string sEventsFiltor = null;
-                if (ss.Length == 1)
+                string sEventsFilter = null;
+                if (parts.Length == 1)
                 {
-                    sEventsFiltor = ss[0];
+                    sEventsFilter = parts[0];
                 }
-                else if (ss.Length == 2)
+                else if (parts.Length == 2)
                 {
-                    sEventsFiltor = ss[0];
-                    sPlanNo = ss[1];
+                    sEventsFilter = parts[0];
+                    sPlanNo = parts[1];
                 }
                 if (string.IsNullOrWhiteSpace(sPlanNo))
                 {
@@ -298,7 +298,7 @@ namespace AlarmCenter.GWUserControlLibrary
                     fdsPlan.Visibility = Visibility.Visible;
                     fdsPlan.Document = GWPlanButton.GetFlowDocumentOfPlanNo(sPlanNo, true);
                 }
-                if (string.IsNullOrWhiteSpace(sEventsFiltor))
+                if (string.IsNullOrWhiteSpace(sEventsFilter))
                 {
                     lbEvtsPlan.Visibility = Visibility.Hidden;
                     dicEqpNo_CeDianTypes.Clear();
@@ -309,7 +309,7 @@ namespace AlarmCenter.GWUserControlLibrary
                     lbEvtsPlan.Visibility = Visibility.Visible;
                     // The out parameters replace both dictionaries with the instances the helper
                     // returns.
-                    GWUserLibCommon.GetDicOfCeDianConfig(sEventsFiltor, out dicEqpNo_CeDianTypes, out dicEqpNoCeDianType_CeDianNos);
+                    GWUserLibCommon.GetDicOfCeDianConfig(sEventsFilter, out dicEqpNo_CeDianTypes, out dicEqpNoCeDianType_CeDianNos);
                     // Fills the list once here, since later refills come only from
                     // collection-changed deliveries.
                     lbEvtsPlan.ItemsSource = GetFilteredEvents();
@@ -341,8 +341,8 @@ namespace AlarmCenter.GWUserControlLibrary
             if (!DataCenter.DataCenter.ProxyIsOk) return;
             // The button's DataContext is the event item from the list template; the dialog is
             // modal.
-            var b = (sender as Button);
-            var v = (b.DataContext as myRealTimeEventItem);
+            var b = sender as Button;
+            var v = b.DataContext as myRealTimeEventItem;
             ConfirmWindow cw = new ConfirmWindow(v);
             cw.ShowDialog();
         }
