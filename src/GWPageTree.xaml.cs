@@ -449,7 +449,8 @@ namespace AlarmCenter.GWUserControlLibrary
             if (xnl == null || roots == null)
                 return;
             // Each model is paired with the element whose attributes it holds. Both run in document
-            // order, so comments and elements that made no model are passed over.
+            // order, so comments and elements that made no model are passed over. A rename in
+            // SetWindow has already written the Name into those attributes.
             for (int i = 0, j = xnl.Count, k = 0; i < j && k < roots.Count; i++)
             {
                 XmlElement xe = xnl[i] as XmlElement;
@@ -457,14 +458,6 @@ namespace AlarmCenter.GWUserControlLibrary
                     continue;
                 GWEquipTreeItemViewModel model = roots[k++];
                 xe.SetAttribute("IsExpanded", model.IsExpanded.ToString());
-
-                XmlAttributeCollection xnc = model.tag;
-                // Only a non-blank Name is written back, so a name bound to the device is not
-                // frozen into the file.
-                if (!string.IsNullOrWhiteSpace(xnc["Name"]?.Value))
-                {
-                    xe.SetAttribute("Name", xnc["Name"].Value);
-                }
 
                 // The recursion goes down only where both the XML element and the model have
                 // children.
